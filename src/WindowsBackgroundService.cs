@@ -70,7 +70,7 @@ namespace Gartatro.Rm.DataCollector
                                     ventusDataLogger.CsvFilePath,
                                     stoppingToken);
 
-                                _logger.LogInformation($"Starting data processing cycle at: {DateTimeOffset.Now}", EventLogEntryType.Information);
+                                _logger.LogInformation($"Starting data processing cycle at: {DateTimeOffset.Now}");
 
                                 _eventLog.WriteEntry("Collected data has sent to Welnebex servers.", EventLogEntryType.Information);
                             }
