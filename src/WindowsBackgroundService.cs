@@ -43,9 +43,9 @@ namespace Gartatro.Rm.DataCollector
                 // Only the first logger's frequency sets the pause for all loggers. With no
                 // loggers it stays 1, a one-minute pause.
                 int pollingFrequency = 1;
-                foreach (var logger in _ventusDataLoggers)
+                foreach (var ventusDataLogger in _ventusDataLoggers)
                 {
-                    pollingFrequency = logger.PollingFrequency;
+                    pollingFrequency = ventusDataLogger.PollingFrequency;
                     break;
                 }
 
