@@ -24,7 +24,7 @@ namespace Gartatro.Rm.DataCollector
 
             var data = new Dictionary<string, string> { ["Timestamp"] = DateTime.UtcNow.ToString("o") };
             string[] names = ["WindSpeed", "WindDirection", "Temperature", "AirPressure"];
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < names.Length; i++)
             {
                 data[names[i]] = (response[9 + 2 * i] << 8 | response[10 + 2 * i]).ToString();
             }
